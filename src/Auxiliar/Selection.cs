@@ -1,0 +1,136 @@
+using ColorStruct.Standard;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using System;
+
+namespace ColorStruct.Auxiliar
+{
+    public class Selection
+    {
+        /// <summary>
+        /// Only instances visible in the given view are collected. The result holds their types,
+        /// not the instances.
+        /// </summary>
+        public static IList<Element> GetElementsOfCategoryInView(BuiltInCategory builtInCategory, View view)
+        {
+            FilteredElementCollector collector = new FilteredElementCollector(DocInfo.Doc, view.Id);
+
+            // Several placed instances usually share one type, so mapping each instance to its
+            // type gives repeats. Distinct with CategoryComparer reduces them to one entry per
+            // type.
+            List<Element> selectedCategoryElements = collector.OfCategory(builtInCategory)
+                                                               .WhereElementIsNotElementType()
+                                                               .ToElements().Select(x => DocInfo.Doc.GetElement(x.GetTypeId()))
+                                                               .Distinct(new CategoryComparer()).ToList();
+            return selectedCategoryElements;
+        }
+
+        /// <summary>
+        /// Same as the view version, but covers every placed instance in the document.
+        /// </summary>
+        public static IList<Element> GetElementsOfCategoryPlacedInProject(BuiltInCategory builtInCategory)
+        {
+            FilteredElementCollector collector = new FilteredElementCollector(DocInfo.Doc);
+
+            List<Element> selectedCategoryElements = collector.OfCategory(builtInCategory)
+                                                               .WhereElementIsNotElementType()
+                                                               .ToElements().Select(x => DocInfo.Doc.GetElement(x.GetTypeId()))
+                                                               .Distinct(new CategoryComparer()).ToList();
+
+            return selectedCategoryElements;
+        }
+
+        /// <summary>
+        /// A view counts when any of its applied filters has a name starting with "iterCode_". The
+        /// match is case-sensitive. Drafting views are left out here and handled separately.
+        /// </summary>
+        public static List<ElementId> GetViewsWithIterCodeFiltersIds()
+        {
+            List<ElementId> viewsIds = new FilteredElementCollector(DocInfo.Doc)
+                .OfCategory(BuiltInCategory.OST_Views)
+                .WhereElementIsNotElementType()
+                .ToElements()
+                .Cast<View>()
+                .Where(x => x.ViewType != ViewType.DraftingView)
+                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith("iterCode_")))
+                .Select(x => x.Id)
+                .ToList();
+
+            return viewsIds;
+        }
+
+        /// <summary>
+        /// Returns only drafting views carrying at least one "iterCode_" filter.
+        /// </summary>
+        public static List<ElementId> GetDraftingViewsWithIterCodeFiltersIds()
+        {
+            List<ElementId> viewsIds = new FilteredElementCollector(DocInfo.Doc)
+                .OfCategory(BuiltInCategory.OST_Views)
+                .WhereElementIsNotElementType()
+                .ToElements()
+                .Cast<View>()
+                .Where(x => x.ViewType == ViewType.DraftingView)
+                .Where(x => x.GetFilters().Count() != 0)
+                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith("iterCode_")))
+                .Select(x => x.Id)
+                .ToList();
+
+            return viewsIds;
+        }
+
+        /// <summary>
+        /// OfType drops every filter element that is not a ParameterFilterElement, even one whose
+        /// name has the prefix.
+        /// </summary>
+        public static List<ParameterFilterElement> GetIterCodeFilterElements()
+        {
+            FilteredElementCollector collector = new FilteredElementCollector(DocInfo.Doc);
+
+            List<ParameterFilterElement> iterCodeFilters
+                = collector.OfClass(typeof(FilterElement))
+                           .WhereElementIsNotElementType()
+                           .ToElements().OfType<ParameterFilterElement>()
+                           .Where(x => x.Name.StartsWith("iterCode_")).ToList();
+
+            return iterCodeFilters;
+        }
+
+        public static List<ElementId> GetIterCodeFilterIds()
+        {
+            List<ElementId> iterCodeIds = GetIterCodeFilterElements().Select(x => x.Id).ToList();
+
+            return iterCodeIds;
+        }
+
+        /// <summary>
+        /// Returns only the ids of this view's filters whose names carry the add-in prefix. The
+        /// order follows view.GetFilters.
+        /// </summary>
+        public static List<ElementId> GetIterCodeFilterIdsInAView(View view)
+        {
+            ICollection<ElementId> filterIdsInView = view.GetFilters();
+            List<ElementId> iterCodeFilterIdsInView = filterIdsInView.Select(elem => DocInfo.Doc.GetElement(elem))
+                                                                     .Where(elem => elem.Name.StartsWith("iterCode_"))
+                                                                     .Select(elem => elem.Id)
+                                                                     .ToList();
+
+            return iterCodeFilterIdsInView;
+        }
+
+        /// <summary>
+        /// With a null first list, the second list instance itself is returned, not a copy.
+        /// Otherwise the order and any duplicates of the second list are kept. Example: first
+        /// {1,2}, second {2,3,3} gives {3,3}.
+        /// </summary>
+        public static List<ElementId> GetElementsInSecondListThatArentInTheFirstOne(List<ElementId> firstList, List<ElementId> secondList)
+        {
+            if (firstList == null)
+                return secondList;
+
+            List<ElementId> result = secondList.Where(x => firstList.All(y => y != x))
+                                               .ToList();
+            return result;
+        }
+    }
+}
