@@ -42,10 +42,11 @@ namespace ColorStruct.Auxiliar
         }
 
         /// <summary>
-        /// A view counts when any of its applied filters has a name starting with "iterCode_". The
-        /// match is case-sensitive. Drafting views are left out here and handled separately.
+        /// A view counts when any of its applied filters has a name starting with
+        /// Filter.brandPrefix. The match is case-sensitive. Drafting views are left out here and
+        /// handled separately.
         /// </summary>
-        public static List<ElementId> GetViewsWithIterCodeFiltersIds()
+        public static List<ElementId> GetViewsWithTelbeLixFiltersIds()
         {
             List<ElementId> viewsIds = new FilteredElementCollector(DocInfo.Doc)
                 .OfCategory(BuiltInCategory.OST_Views)
@@ -53,7 +54,7 @@ namespace ColorStruct.Auxiliar
                 .ToElements()
                 .Cast<View>()
                 .Where(x => x.ViewType != ViewType.DraftingView)
-                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith("iterCode_")))
+                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith(Filter.brandPrefix)))
                 .Select(x => x.Id)
                 .ToList();
 
@@ -61,9 +62,9 @@ namespace ColorStruct.Auxiliar
         }
 
         /// <summary>
-        /// Returns only drafting views carrying at least one "iterCode_" filter.
+        /// Returns only drafting views carrying at least one Filter.brandPrefix filter.
         /// </summary>
-        public static List<ElementId> GetDraftingViewsWithIterCodeFiltersIds()
+        public static List<ElementId> GetDraftingViewsWithTelbeLixFiltersIds()
         {
             List<ElementId> viewsIds = new FilteredElementCollector(DocInfo.Doc)
                 .OfCategory(BuiltInCategory.OST_Views)
@@ -72,7 +73,7 @@ namespace ColorStruct.Auxiliar
                 .Cast<View>()
                 .Where(x => x.ViewType == ViewType.DraftingView)
                 .Where(x => x.GetFilters().Count() != 0)
-                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith("iterCode_")))
+                .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith(Filter.brandPrefix)))
                 .Select(x => x.Id)
                 .ToList();
 
@@ -83,7 +84,7 @@ namespace ColorStruct.Auxiliar
         /// OfType drops every filter element that is not a ParameterFilterElement, even one whose
         /// name has the prefix.
         /// </summary>
-        public static List<ParameterFilterElement> GetIterCodeFilterElements()
+        public static List<ParameterFilterElement> GetTelbeLixFilterElements()
         {
             FilteredElementCollector collector = new FilteredElementCollector(DocInfo.Doc);
 
@@ -91,14 +92,14 @@ namespace ColorStruct.Auxiliar
                 = collector.OfClass(typeof(FilterElement))
                            .WhereElementIsNotElementType()
                            .ToElements().OfType<ParameterFilterElement>()
-                           .Where(x => x.Name.StartsWith("iterCode_")).ToList();
+                           .Where(x => x.Name.StartsWith(Filter.brandPrefix)).ToList();
 
             return iterCodeFilters;
         }
 
-        public static List<ElementId> GetIterCodeFilterIds()
+        public static List<ElementId> GetTelbeLixFilterIds()
         {
-            List<ElementId> iterCodeIds = GetIterCodeFilterElements().Select(x => x.Id).ToList();
+            List<ElementId> iterCodeIds = GetTelbeLixFilterElements().Select(x => x.Id).ToList();
 
             return iterCodeIds;
         }
@@ -107,11 +108,11 @@ namespace ColorStruct.Auxiliar
         /// Returns only the ids of this view's filters whose names carry the add-in prefix. The
         /// order follows view.GetFilters.
         /// </summary>
-        public static List<ElementId> GetIterCodeFilterIdsInAView(View view)
+        public static List<ElementId> GetTelbeLixFilterIdsInAView(View view)
         {
             ICollection<ElementId> filterIdsInView = view.GetFilters();
             List<ElementId> iterCodeFilterIdsInView = filterIdsInView.Select(elem => DocInfo.Doc.GetElement(elem))
-                                                                     .Where(elem => elem.Name.StartsWith("iterCode_"))
+                                                                     .Where(elem => elem.Name.StartsWith(Filter.brandPrefix))
                                                                      .Select(elem => elem.Id)
                                                                      .ToList();
 
