@@ -28,6 +28,8 @@ namespace ColorStruct.Commands
                     // Inicia a transação.
                     t.Start();
 
+                    // Lê do projeto os tipos e os seus filtros, como faz o comando de colorir.
+                    Filter.CreateDictionaryStructureForTypesFilter();
                     // Deleta os filtros 
                     ColorStructView.DeleteFiltersInView(DocInfo.UIDoc.ActiveView);
                     // Deleta as legendas de um view
