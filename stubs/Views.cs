@@ -34,7 +34,11 @@ namespace Autodesk.Revit.DB
         public DisplayStyle DisplayStyle { get; set; }
         public ViewDiscipline Discipline { get; set; }
 
-        public ICollection<ElementId> GetFilters() => filters.ToList();
+        /// <summary>
+        /// Throws for a view that takes no graphic overrides, a schedule or a sheet, as the host does.
+        /// </summary>
+        public ICollection<ElementId> GetFilters() =>
+            AreGraphicsOverridesAllowed() ? filters.ToList() : throw new InvalidOperationException("The view does not support filters.");
 
         public void AddFilter(ElementId filterId)
         {

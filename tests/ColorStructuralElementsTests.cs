@@ -16,6 +16,8 @@ namespace ColorStruct.Tests
         public void FirstRunGivesEachTypeAFilterAndColoursAndLegendsTheActiveView()
         {
             Project project = new Project();
+            // A view that takes no filters is passed over, not read.
+            new View(project.Doc, "Schedule", ViewType.Schedule);
 
             Assert.Equal(Result.Succeeded, project.Run(new ColorStructuralElements()));
 

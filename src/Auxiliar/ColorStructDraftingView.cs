@@ -107,9 +107,10 @@ namespace ColorStruct.Auxiliar
         /// <returns></returns>
         static ElementId GetViewIdFromStringName(string completeName)
         {
-            // If Identifier is absent, IndexOf gives -1 and parsing starts at index 3, which fails
-            // on any name not ending in digits. Example: "iC_Level 1_Id_12345" parses as 12345.
-            int identifierIndex = completeName.IndexOf(Identifier) + Identifier.Count();
+            // The last Identifier is read, since the view's own name may hold one. If Identifier is
+            // absent, LastIndexOf gives -1 and parsing starts at index 3, which fails on any name
+            // not ending in digits. Example: "iC_Level 1_Id_12345" parses as 12345.
+            int identifierIndex = completeName.LastIndexOf(Identifier) + Identifier.Count();
             // Convert.ToInt32 throws on a non-numeric tail, and on an id above int.MaxValue.
             int viewIdValue = Convert.ToInt32(completeName.Substring(identifierIndex));
             ElementId viewId = new ElementId(viewIdValue);
@@ -175,7 +176,9 @@ namespace ColorStruct.Auxiliar
             FilteredElementCollector elementsInDraftingView = new FilteredElementCollector(DocInfo.Doc, draftingView.Id);
             List<ElementId> elementsInDraftingViewIds = elementsInDraftingView.Cast<Element>().Select(e => e.Id).ToList();
             // Drops the first collected element on the assumption that it is one the view must
-            // keep; the remainder is deleted in one call.
+            // keep; the remainder is deleted in one call. An empty view has nothing to delete.
+            if (elementsInDraftingViewIds.Count == 0)
+                return;
             elementsInDraftingViewIds.RemoveAt(0);
             DocInfo.Doc.Delete(elementsInDraftingViewIds);
         }
@@ -252,7 +255,7 @@ namespace ColorStruct.Auxiliar
                 .Cast<View>()
                 .Where(view => view.ViewType == ViewType.DraftingView
                 && view.Name.StartsWith(ColorStructDraftingView.Prefix)).ToList();
-            if (telbeLixDraftingViews == null)
+            if (telbeLixDraftingViews.Count == 0)
             {
                 TaskDialog.Show("Erro", "Não há drafting views da telbeLix no projeto");
             }

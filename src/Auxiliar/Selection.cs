@@ -44,7 +44,8 @@ namespace ColorStruct.Auxiliar
         /// <summary>
         /// A view counts when any of its applied filters has a name starting with
         /// Filter.brandPrefix. The match is case-sensitive. Drafting views are left out here and
-        /// handled separately.
+        /// handled separately; views that take no graphic overrides carry no filters and are
+        /// skipped, since GetFilters throws for them.
         /// </summary>
         public static List<ElementId> GetViewsWithTelbeLixFiltersIds()
         {
@@ -54,6 +55,7 @@ namespace ColorStruct.Auxiliar
                 .ToElements()
                 .Cast<View>()
                 .Where(x => x.ViewType != ViewType.DraftingView)
+                .Where(x => x.AreGraphicsOverridesAllowed())
                 .Where(x => x.GetFilters().Any(y => DocInfo.Doc.GetElement(y).Name.StartsWith(Filter.brandPrefix)))
                 .Select(x => x.Id)
                 .ToList();
